@@ -1,0 +1,188 @@
+using MySql.Data.MySqlClient;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using static RalleLor.DataSynchronization.ConfigHelper;
+
+namespace RalleLor.DataSynchronization
+{
+    /// <summary>
+    /// Routes every query and procedure call to the engine named by Config.ServerDbType. Only MySql
+    /// does any work; every other type returns the initial result unchanged.
+    /// </summary>
+    public class DBLogic
+    {
+        #region Piechart
+        /// <summary>
+        /// Each operation kind has its own lock, so the same kind of call runs one at a time, while
+        /// different kinds can still run in parallel with each other.
+        /// </summary>
+        private static object thisLock = new Object();
+        private static object thisLock1 = new Object();
+        private static object thisLock2 = new Object();
+        private static object thisLock3 = new Object();
+
+        public static DataTable GetDataTableByQuery(string query, String ConnectionString)
+        {
+            // An unsupported engine type returns this empty table rather than throwing, so callers
+            // see zero rows.
+            DataTable dtresult = new DataTable();
+            lock (thisLock)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        dtresult = MySqlHelper.GetDataTableByQuery(query, ConnectionString);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return dtresult;
+        }
+
+        /// <summary>
+        /// No connection string is passed here, so the MySql helper decides which database this
+        /// call reaches.
+        /// </summary>
+        public static DataSet GetDataTableByProcedure(Dictionary<string, string> prams, string ProcedureName,int type=0)
+        {
+            DataSet dtresult = new DataSet();
+            lock (thisLock1)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        dtresult = MySqlHelper.GetDataTableByProcedure(prams, ProcedureName,type);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return dtresult;
+        }
+        public static int ExecuteProcedure(Dictionary<string, string> prams, string ProcedureName, string ConnectionString,int type=0)
+        {
+            // Starts at -1, so a caller can tell "no supported engine" apart from a call that
+            // affected zero rows.
+            int result = -1;
+            lock (thisLock2)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        result = MySqlHelper.ExecuteProcedure(prams, ProcedureName, ConnectionString, type);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Unlike ExecuteProcedure, this returns 0 when the engine is unsupported, so that case
+        /// looks like zero rows affected.
+        /// </summary>
+        public static int ExecuteIUQuery(string Query, string ConnectionString)
+        {
+            int result = 0;
+            lock (thisLock3)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        result = MySqlHelper.ExecuteIUQuery(Query, ConnectionString);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return result;
+        }
+
+        #endregion  // Piechart end
+        #region Sql Query execution
+        private static object thisLock4 = new Object();
+
+        public static int ExecuteProcedure_Plaza(Model.Plaza plazas, string ProcedureName, string ConnectionString,int type=0)
+        {
+            int result = 0;
+            lock (thisLock4)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        // Writing "type=0" assigns 0 to the parameter before passing it, so the
+                        // helper always receives 0 whatever the caller supplied.
+                        result = MySqlHelper.ExecuteProcedure_Plaza(plazas, ProcedureName, ConnectionString,type=0);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return result;
+        }
+        #endregion  // Sql Query execution
+
+        #region Sql Query execution
+        private static object thisLock5 = new Object();
+
+        public static int ExecuteProcedure_SubClass(Model.MClassSub classSub, string ProcedureName, string ConnectionString,int type=0)
+        {
+            int result = 0;
+            lock (thisLock5)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        // Same pattern as the plaza call: the helper always gets type 0.
+                        result = MySqlHelper.ExecuteProcedure_SubClass(classSub, ProcedureName, ConnectionString,type=0);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return result;
+        }
+        #endregion  // Sql Query execution
+
+        #region Shift I U
+        private static object thisLock6 = new Object();
+
+        public static int ExecuteProcedure_Shift(Model.MOperationShift shift, string ProcedureName, string ConnectionString,int type=0)
+        {
+            int result = 0;
+            lock (thisLock6)
+            {
+                switch (Config.ServerDbType)
+                {
+                    case DbConnectionType.SqlServer:
+                        break;
+                    case DbConnectionType.MySql:
+                        // Same pattern again: the caller's type value is replaced by 0 before the
+                        // shift call.
+                        result = MySqlHelper.ExecuteProcedure_Shift(shift, ProcedureName, ConnectionString, type=0);
+                        break;
+                    default:
+                        break;
+                }
+            }
+            return result;
+        }
+        #endregion  // Shift I U
+    }
+}
