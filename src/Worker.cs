@@ -82,7 +82,7 @@ namespace RalleLor.DataSynchronization
                                     int PlazaID = Convert.ToInt32(((object[])item)[0]);
                                     string PlazaIP = Convert.ToString(((object[])item)[1]);
                                     string PlazaCode = Convert.ToString(((object[])item)[2]);
-                                    Resp = RalleLor.DataSynchronization.Helper.SeverBusinessLogic.UpdateMasterData(PlazaIP, PlazaCode, PlazaID, ConnectionString);
+                                    Resp = Logic.UpdateMasterData(PlazaIP, PlazaCode, PlazaID, ConnectionString);
 
                                     // A one-second pause between targets; cancellation throws here
                                     // and ends the loop through the catch.
