@@ -56,7 +56,7 @@ namespace RalleLor.DataSynchronization.Helper
             try
             {
                 string json = Client.GetStringAsync(ConfigHelper.Config.PlazaQCTUrl).Result;
-                List<PassData> passes = JsonConvert.DeserializeObject<List<PassData>>(json) ?? new List<PassData>();
+                List<PassData> passes = JsonConvert.DeserializeObject<List<PassData>>(json);
                 foreach (PassData pass in passes)
                 {
                     var prams = new Dictionary<string, string>();
