@@ -124,9 +124,7 @@ namespace RalleLor.DataSynchronization
                     case DbConnectionType.SqlServer:
                         break;
                     case DbConnectionType.MySql:
-                        // Writing "type=0" assigns 0 to the parameter before passing it, so the
-                        // helper always receives 0 whatever the caller supplied.
-                        result = MySqlHelper.ExecuteProcedure_Plaza(plazas, ProcedureName, ConnectionString,type=0);
+                        result = MySqlHelper.ExecuteProcedure_Plaza(plazas, ProcedureName, ConnectionString,type);
                         break;
                     default:
                         break;
@@ -149,8 +147,7 @@ namespace RalleLor.DataSynchronization
                     case DbConnectionType.SqlServer:
                         break;
                     case DbConnectionType.MySql:
-                        // Same pattern as the plaza call: the helper always gets type 0.
-                        result = MySqlHelper.ExecuteProcedure_SubClass(classSub, ProcedureName, ConnectionString,type=0);
+                        result = MySqlHelper.ExecuteProcedure_SubClass(classSub, ProcedureName, ConnectionString,type);
                         break;
                     default:
                         break;
@@ -173,9 +170,7 @@ namespace RalleLor.DataSynchronization
                     case DbConnectionType.SqlServer:
                         break;
                     case DbConnectionType.MySql:
-                        // Same pattern again: the caller's type value is replaced by 0 before the
-                        // shift call.
-                        result = MySqlHelper.ExecuteProcedure_Shift(shift, ProcedureName, ConnectionString, type=0);
+                        result = MySqlHelper.ExecuteProcedure_Shift(shift, ProcedureName, ConnectionString, type);
                         break;
                     default:
                         break;
