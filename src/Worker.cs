@@ -67,7 +67,7 @@ namespace RalleLor.DataSynchronization
                     {
                         // "2" copies to plazas listed in mplazas, "1" copies to lanes; any other
                         // value skips master data but still runs the central steps below.
-                        if (ConfigHelper.Config.IsDataSynchType.Equals("2"))
+                        if (ConfigHelper.Config.IsDataSynchType == "2")
                         {
                             DataTable dt = DBLogic.GetDataTableByQuery("SELECT PlazaID,ServerIPAddress,PlazaCode FROM mplazas where IsSource=1 and SIPCBPosition=1 order by PlazaID;", ConnectionString);
                             object[] obj = MySqlHelper.ConvertList(dt);
@@ -90,7 +90,7 @@ namespace RalleLor.DataSynchronization
                                 }
                             }
                         }
-                        else if (ConfigHelper.Config.IsDataSynchType.Equals("1"))
+                        else if (ConfigHelper.Config.IsDataSynchType == "1")
                         {
                             // Lane mode reuses the plaza variable names: the first value is
                             // TollLaneID, the second LaneIP and the third LaneDatabaseName.
@@ -109,7 +109,7 @@ namespace RalleLor.DataSynchronization
                                 }
                             }
                         }
-                        if (ConfigHelper.Config.IsCentralDataSynch.Equals("1"))
+                        if (ConfigHelper.Config.IsCentralDataSynch == "1")
                         {
                             WebApiContoller.UploadPassData(ConnectionString);
                         }
@@ -123,14 +123,14 @@ namespace RalleLor.DataSynchronization
 
                     }
 
-                    // Ten-second wait between cycles; it is also skipped when an exception occurs
-                    // earlier in the cycle.
+                    // Ten-second wait between cycles; the catch waits the same after a failure.
                     await Task.Delay(10000, stoppingToken);
                 }
                 catch (Exception ex)
                 {
                     ConfigHelper.Config.IsServerConnected = false;
                     ConfigHelper.WriteLog("(ExecuteAsync) = " + ex.Message,false,0);
+                    await Task.Delay(10000, stoppingToken);
                 }
             }
         }

@@ -49,6 +49,21 @@ namespace RalleLor.DataSynchronization.Tests
         }
 
         [Fact]
+        public void Download_runs_when_the_settings_file_names_no_sync_type_or_central_sync()
+        {
+            string settings = Directory.CreateTempSubdirectory().FullName;
+            var json = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json")))!.AsObject();
+            json.Remove("IsDataSynchType");
+            json.Remove("IsCentralDataSynch");
+            File.WriteAllText(Path.Combine(settings, "appsettings.json"), json.ToJsonString());
+            using var api = new FakeApi(5087, HttpStatusCode.OK, PlazaPasses);
+
+            Harness.RunService(_ => Harness.Count("tollserver", "passdata") == 2, "--contentRoot=" + settings, "--PlazaQCTUrl=http://127.0.0.1:5087/");
+
+            Assert.Equal(2, Harness.Count("tollserver", "passdata"));
+        }
+
+        [Fact]
         public void Upload_failure_leaves_passes_pending_and_the_cycle_goes_on()
         {
             Harness.Sql("tollserver", Passes);
