@@ -108,8 +108,8 @@ namespace RalleLor.DataSynchronization
                                     int Rt = DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", objLocalDb);
 
                                     Task<bool> t1 = MySqlHelper.BulkDataInsert(LaneDt, objLocalDb, TableName);
-                                    // The bulk insert is awaited synchronously. Its result is not
-                                    // checked before the status is cleared.
+                                    // The bulk insert is awaited synchronously. A failed insert
+                                    // leaves the table pending, so it is tried again next run.
                                     t1.Wait();
                                     bool val = t1.Result;
 
@@ -119,7 +119,7 @@ namespace RalleLor.DataSynchronization
 
                                     // Tables of type "O" are copied on every run and never marked
                                     // as done. ISFirsttime is always true here.
-                                    if (!TableType.Trim().ToUpper().Equals("O") && ISFirsttime)
+                                    if (val && !TableType.Trim().ToUpper().Equals("O") && ISFirsttime)
                                     {
                                         int Rt1 = DBLogic.ExecuteIUQuery("insert into dtsltableslist_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus, TableFieldsList, LaneTableQuery, AddedDate) Select ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus,TableFieldsList, LaneTableQuery, now() from dtsltableslist where TableValue = " + TableValue.ToString() + " and LaneNo = " + LaneID.ToString() + "; ", objServerDB);
                                         int Rt2 = DBLogic.ExecuteIUQuery("UPDATE DTSLTablesList SET TFDStatus = 0 WHERE LaneNo = " + LaneID.ToString() + " AND TableValue = " + TableValue.ToString(), objServerDB);
@@ -141,7 +141,7 @@ namespace RalleLor.DataSynchronization
                             // path above did not run for them. For other tables, Dt comes from
                             // that path, or from an earlier table if that path was skipped. A null
                             // Dt makes ManageHistory fail, and the failure is only logged.
-                            if (ConfigHelper.Config.IsHistoryMaintain.Equals("1"))
+                            if (ConfigHelper.Config.IsHistoryMaintain == "1")
                             {
                                 string Select_str = "";
                                 if (TableValue == (int)ConstantValue.MasterDataID.Plaza)
@@ -235,19 +235,17 @@ namespace RalleLor.DataSynchronization
                                 objMaster.Distance = Convert.ToDecimal(Dt.Rows[RowIndex]["Distance"]);
                                 objMaster.PlazaDirection = Convert.ToInt32(Dt.Rows[RowIndex]["PlazaDirection"]);
                                 objMaster.PlazaAPIPath = Convert.ToString(Dt.Rows[RowIndex]["PlazaAPIPath"]);
-                                // This direct cast throws on a DBNull logo and aborts the copy of
-                                // the remaining rows. The same applies to the Convert calls on
-                                // null numeric or date columns.
-                                objMaster.ReceiptLogo = (byte[])Dt.Rows[RowIndex]["ReceiptLogo"];
+                                // A plaza without a logo, approval or modification keeps it null.
+                                objMaster.ReceiptLogo = Dt.Rows[RowIndex]["ReceiptLogo"] as byte[];
                                 objMaster.CPlazaID = Convert.ToInt32(Dt.Rows[RowIndex]["CPlazaID"]);
                                 objMaster.Active = Convert.ToInt32(Dt.Rows[RowIndex]["Active"]);
                                 objMaster.AddedBy = Convert.ToInt32(Dt.Rows[RowIndex]["AddedBy"]);
                                 objMaster.AddedDate = Convert.ToDateTime(Dt.Rows[RowIndex]["AddedDate"]);
                                 objMaster.isApproved = Convert.ToInt32(Dt.Rows[RowIndex]["isApproved"]);
-                                objMaster.ApprovedDate = Convert.ToDateTime(Dt.Rows[RowIndex]["ApprovedDate"]);
+                                objMaster.ApprovedDate = Dt.Rows[RowIndex]["ApprovedDate"] as DateTime?;
                                 objMaster.ApprovedBy = Convert.ToInt32(Dt.Rows[RowIndex]["ApprovedBy"]);
                                 objMaster.ModifyBy = Convert.ToInt32(Dt.Rows[RowIndex]["ModifyBy"]);
-                                objMaster.ModifyDate = Convert.ToDateTime(Dt.Rows[RowIndex]["ModifyDate"]);
+                                objMaster.ModifyDate = Dt.Rows[RowIndex]["ModifyDate"] as DateTime?;
 
                                 int Rt2 = DBLogic.ExecuteProcedure_Plaza(objMaster, "USP_Insert_Plaza_Data", Local, 0);
                             }
@@ -269,9 +267,8 @@ namespace RalleLor.DataSynchronization
                                     objMaster.Description = Convert.ToString(Dt5.Rows[RowIndex]["Description"]);
                                     objMaster.ShortDescription = Convert.ToString(Dt5.Rows[RowIndex]["ShortDescription"]);
                                     objMaster.MaxWeight = Convert.ToInt32(Dt5.Rows[RowIndex]["MaxWeight"]);
-                                    // This direct cast requires a non-null byte array. A null
-                                    // value throws and stops the copy partway through.
-                                    objMaster.ImageName = (byte[])Dt5.Rows[RowIndex]["ImageName"];
+                                    // A sub-class without an image keeps it null.
+                                    objMaster.ImageName = Dt5.Rows[RowIndex]["ImageName"] as byte[];
                                     objMaster.IsOverloaded = Convert.ToInt32(Dt5.Rows[RowIndex]["IsOverloaded"]);
                                     objMaster.VehicleHeight = Convert.ToDecimal(Dt5.Rows[RowIndex]["VehicleHeight"]);
                                     objMaster.VehicleAxle = Convert.ToInt32(Dt5.Rows[RowIndex]["VehicleAxle"]);
@@ -280,10 +277,10 @@ namespace RalleLor.DataSynchronization
                                     objMaster.AddedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["AddedBy"]);
                                     objMaster.AddedDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["AddedDate"]);
                                     objMaster.isApproved = Convert.ToInt32(Dt5.Rows[RowIndex]["isApproved"]);
-                                    objMaster.ApprovedDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["ApprovedDate"]);
+                                    objMaster.ApprovedDate = Dt5.Rows[RowIndex]["ApprovedDate"] as DateTime?;
                                     objMaster.ApprovedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ApprovedBy"]);
                                     objMaster.ModifyBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ModifyBy"]);
-                                    objMaster.ModifyDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["ModifyDate"]);
+                                    objMaster.ModifyDate = Dt5.Rows[RowIndex]["ModifyDate"] as DateTime?;
                                     objMaster.ShortcutKey = Convert.ToString(Dt5.Rows[RowIndex]["ShortcutKey"]);
                                     objMaster.IsExempted = Convert.ToInt32(Dt5.Rows[RowIndex]["IsExempted"]);
                                     objMaster.NextOverloadClassID = Convert.ToInt32(Dt5.Rows[RowIndex]["NextOverloadClassID"]);
@@ -314,10 +311,10 @@ namespace RalleLor.DataSynchronization
                                     objShift.AddedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["AddedBy"]);
                                     objShift.AddedDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["AddedDate"]);
                                     objShift.isApproved = Convert.ToInt32(Dt5.Rows[RowIndex]["isApproved"]);
-                                    objShift.ApprovedDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["ApprovedDate"]);
+                                    objShift.ApprovedDate = Dt5.Rows[RowIndex]["ApprovedDate"] as DateTime?;
                                     objShift.ApprovedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ApprovedBy"]);
                                     objShift.ModifyBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ModifyBy"]);
-                                    objShift.ModifyDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["ModifyDate"]);
+                                    objShift.ModifyDate = Dt5.Rows[RowIndex]["ModifyDate"] as DateTime?;
 
                                     int Rt3 = DBLogic.ExecuteProcedure_Shift(objShift, "USP_Insert_Shift_Data", Local, 0);
                                 }
@@ -389,21 +386,17 @@ namespace RalleLor.DataSynchronization
                         string ver = row["Version"].ToString();
                         string VersionNoUSV = ver;
                         int VersionCodeLength = VersionNoUSV.Length;
-                        // V1Length is the index of the final character, and V2Length is always 1.
-                        // A Version value that is empty would give a negative start index and
-                        // throw.
-                        int V1Length = VersionCodeLength - 1;
+                        // V1Length is the length of the letter prefix, and V2Length the number of
+                        // digits after it.
+                        int V1Length = VersionNoUSV.TrimEnd("0123456789".ToCharArray()).Length;
                         int V2Length = VersionCodeLength - V1Length;
 
-                        // The new version increments only the last character of the previous
-                        // version string. For example "MPL004" gives "4", plus one is 5, so the
-                        // result is "MPL005". "MPL009" gives 9 + 1 = 10, so the result is
-                        // "MPL0010", which gains a character. The Substring start is Length - 1
-                        // and the count is always 1.
+                        // The new version increments the number after the prefix and keeps its
+                        // width, so "MPL004" gives "MPL005" and "MPL009" gives "MPL010".
                         int VersionNoInt = Convert.ToInt32(VersionNoUSV.Substring(V1Length, V2Length)) + 1;
 
 
-                        VersionNo = ver.Substring(0, ver.Length - 1) + VersionNoInt;
+                        VersionNo = ver.Substring(0, V1Length) + VersionNoInt.ToString().PadLeft(V2Length, '0');
                     }
 
                     // A TableValue that no case matches leaves TableId at its last value, 0 on the
@@ -590,8 +583,9 @@ namespace RalleLor.DataSynchronization
 
                     // This looks for an existing history row whose AddedDate text contains the
                     // row's ModifyDate with six fractional digits. If one is found for this lane,
-                    // the row is skipped, so reruns on the same day do not duplicate history.
-                    string select = " Select * from mtable_history where AddedDate like '%" + dtmdate.ToString("yyyy-MM-dd HH:mm:ss.ffffff") + "%' and LaneNo=" + LaneID.ToString() + "; ";
+                    // table and record, the row is skipped, so reruns on the same day do not
+                    // duplicate history.
+                    string select = " Select * from mtable_history where AddedDate like '%" + dtmdate.ToString("yyyy-MM-dd HH:mm:ss.ffffff") + "%' and LaneNo=" + LaneID.ToString() + " and TableValue=" + TableValue.ToString() + " and TableID=" + TableId.ToString() + "; ";
 
                     DataTable seldt = DBLogic.GetDataTableByQuery(select, ServerDb);
 

@@ -82,16 +82,19 @@ namespace RalleLor.DataSynchronization.Tests
             Harness.Sql("lane1", detail + "INSERT INTO emptytab VALUES (99); INSERT INTO laneposaccountr VALUES (8, 'old');");
             Harness.Sql("tollserver", detail + Lanes + Banks + SubClass + Plaza(1, "plaza1", 1, 1)
                 + "CREATE TABLE posusersaccount (UserID INT PRIMARY KEY, Name VARCHAR(20)); INSERT INTO posusersaccount VALUES (7, 'pos');"
+                + "CREATE TABLE serveronly (ID INT); INSERT INTO serveronly VALUES (5);"
+                + "UPDATE mplazas SET ReceiptLogo = NULL, ApprovedDate = NULL; UPDATE mclassessub SET ImageName = NULL, ModifyDate = NULL;"
                 + "INSERT INTO laneconfigdetails VALUES (1, 1, 1, NOW()), (2, 1, 0, NOW()), (3, 2, 1, NOW());"
                 + Pending(1, OperationTable.bankname, "MBank", "O", "SELECT BankID, Description, Active FROM MBank;")
                 + Pending(1, OperationTable.laneconfigdetails, "laneconfigdetails")
                 + Pending(1, OperationTable.laneconfigration, "mlaneconfiguration")
                 + Pending(1, OperationTable.userinfo, "posusersaccount")
                 + Pending(1, OperationTable.fare, "emptytab")
+                + Pending(1, OperationTable.denomination, "serveronly")
                 + Pending(1, OperationTable.plaza, "mplazas")
                 + Pending(1, OperationTable.vehiclesubclass, "mclassessub"));
 
-            Harness.RunService(_ => PendingCount(1) == 2);
+            string log = Harness.RunService(_ => PendingCount(1) == 3);
 
             Assert.Equal(1, Convert.ToInt32(Harness.Scalar("lane1", "SELECT LaneConfigDtlID FROM laneconfigdetails")));
             Assert.Equal(1, Harness.Count("lane1", "laneconfigdetails"));
@@ -100,12 +103,15 @@ namespace RalleLor.DataSynchronization.Tests
             Assert.Equal(99, Convert.ToInt32(Harness.Scalar("lane1", "SELECT ID FROM emptytab")));
             Assert.Equal("plaza1", Harness.Scalar("lane1", "SELECT PlazaCode FROM mplazas WHERE PlazaID = 1"));
             Assert.Equal("Car", Harness.Scalar("lane1", "SELECT Description FROM mclassessub WHERE SubClassID = 3"));
-            Assert.Equal("O,M", Harness.Scalar("tollserver", "SELECT GROUP_CONCAT(TableType ORDER BY DTSLID) FROM dtsltableslist WHERE TFDStatus = 1"));
+            // A table the lane lacks stays pending; a plaza or sub-class without logo, image or
+            // dates is copied by its procedure.
+            Assert.DoesNotContain("UpdateOtherMasterData", log);
+            Assert.Equal("O,M,M", Harness.Scalar("tollserver", "SELECT GROUP_CONCAT(TableType ORDER BY DTSLID) FROM dtsltableslist WHERE TFDStatus = 1"));
 
             // A type "O" table stays pending and is copied again on the next run.
             Harness.Sql("lane1", "DELETE FROM MBank;");
             Harness.RunService(_ => Harness.Count("lane1", "MBank") == 2);
-            Assert.Equal(2, PendingCount(1));
+            Assert.Equal(3, PendingCount(1));
         }
 
         [Fact]
@@ -123,10 +129,11 @@ namespace RalleLor.DataSynchronization.Tests
             Assert.Equal(1, Harness.Count("tollserver", "mtable_history"));
             Assert.Contains("\"PlazaCode\": \"plaza1\"", (string)Harness.Scalar("tollserver", "SELECT TableRecordList FROM mtable_history")!);
 
-            Harness.Sql("tollserver", "UPDATE mtable_history SET Version = 'MPL004'; UPDATE mplazas SET ModifyDate = CURDATE() + INTERVAL 5 SECOND WHERE PlazaID = 2;");
+            // A record modified in the same second as another still gets its own version.
+            Harness.Sql("tollserver", "UPDATE mtable_history SET Version = 'MPL009'; UPDATE mplazas SET ModifyDate = CURDATE() + INTERVAL 1 SECOND WHERE PlazaID = 2;");
             plazas = DBLogic.GetDataTableByQuery("SELECT * FROM mplazas", server);
             Logic.ManageHistory(server, plazas, 1, 1, 1, (int)OperationTable.plaza, "mplazas", "Plazas", "M", 1);
-            Assert.Equal("MPL005", Harness.Scalar("tollserver", "SELECT Version FROM mtable_history WHERE TableID = 2"));
+            Assert.Equal("MPL010", Harness.Scalar("tollserver", "SELECT Version FROM mtable_history WHERE TableID = 2"));
         }
     }
 }
