@@ -20,7 +20,6 @@ namespace RalleLor.DataSynchronization
     public class Worker : BackgroundService
     {
         private readonly ILogger<Worker> _logger;
-        static bool IsLastStatus;
         public Worker(ILogger<Worker> logger)
         {
             _logger = logger;
@@ -41,7 +40,6 @@ namespace RalleLor.DataSynchronization
         protected async override Task ExecuteAsync(CancellationToken stoppingToken)
         {
 
-            int Resp = 0;
             bool IsNetPresent = false;
             SetVariableValue();
             // Built once before the loop; it is rebuilt only when a probe succeeds while the
@@ -82,7 +80,7 @@ namespace RalleLor.DataSynchronization
                                     int PlazaID = Convert.ToInt32(((object[])item)[0]);
                                     string PlazaIP = Convert.ToString(((object[])item)[1]);
                                     string PlazaCode = Convert.ToString(((object[])item)[2]);
-                                    Resp = Logic.UpdateMasterData(PlazaIP, PlazaCode, PlazaID, ConnectionString);
+                                    Logic.UpdateMasterData(PlazaIP, PlazaCode, PlazaID, ConnectionString);
 
                                     // A one-second pause between targets; cancellation throws here
                                     // and ends the loop through the catch.
@@ -92,18 +90,16 @@ namespace RalleLor.DataSynchronization
                         }
                         else if (ConfigHelper.Config.IsDataSynchType == "1")
                         {
-                            // Lane mode reuses the plaza variable names: the first value is
-                            // TollLaneID, the second LaneIP and the third LaneDatabaseName.
                             DataTable dt = DBLogic.GetDataTableByQuery("SELECT TollLaneID, LaneIP, LaneDatabaseName FROM MLaneConfiguration LC INNER JOIN LaneFastagProcess LF ON LC.TollLaneID=LF.LaneID where IsActive=1 AND IsDataMove = 1;", ConnectionString);
                             object[] obj = MySqlHelper.ConvertList(dt);
                             if (obj != null && obj.Length > 0)
                             {
                                 foreach (object item in obj)
                                 {
-                                    int PlazaID = Convert.ToInt32(((object[])item)[0]);
-                                    string PlazaIP = Convert.ToString(((object[])item)[1]);
-                                    string PlazaCode = Convert.ToString(((object[])item)[2]);
-                                    Resp = Logic.UpdateMasterData(PlazaIP, PlazaCode, PlazaID, ConnectionString);
+                                    int LaneID = Convert.ToInt32(((object[])item)[0]);
+                                    string LaneIP = Convert.ToString(((object[])item)[1]);
+                                    string LaneDatabaseName = Convert.ToString(((object[])item)[2]);
+                                    Logic.UpdateMasterData(LaneIP, LaneDatabaseName, LaneID, ConnectionString);
 
                                     await Task.Delay(1000, stoppingToken);
                                 }
