@@ -2,7 +2,7 @@ using FluentNHibernate.Mapping;
 namespace RalleLor.DataSynchronization.Model
 {
     /// <summary>
-    /// Despite its name, this maps the Bank entity to table MBank with BankID as key; the Manes
+    /// Despite its name, this maps the Bank entity to table MBank with BankID as key; the MLanes
     /// class below has no mapping.
     /// </summary>
     internal class MLanesMapping:ClassMap<Bank>
@@ -18,7 +18,7 @@ namespace RalleLor.DataSynchronization.Model
     /// <summary>
     /// Not mapped to any table in this file; it only carries lane connection details.
     /// </summary>
-    public class Manes
+    public class MLanes
     {
         public virtual int ProjectID { get; set; }
         public virtual int PlazaID { get; set; }
