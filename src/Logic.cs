@@ -75,8 +75,8 @@ namespace RalleLor.DataSynchronization
                             {
                                 // The status row is archived before TFDStatus is cleared.
                                 // Reversing these steps would archive the status as already done.
-                                int Rt = DBLogic.ExecuteIUQuery("insert into dtsltableslist_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus, TableFieldsList, LaneTableQuery, AddedDate) Select ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus,TableFieldsList, LaneTableQuery, now() from dtsltableslist where TableValue = " + TableValue.ToString() + " and LaneNo = " + LaneID.ToString() + "; ", objServerDB);
-                                int RtStatus = DBLogic.ExecuteIUQuery("UPDATE DTSLTablesList SET TFDStatus = 0 WHERE LaneNo = " + LaneID.ToString() + " AND TableValue = " + TableValue.ToString(), objServerDB);
+                                DBLogic.ExecuteIUQuery("insert into dtsltableslist_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus, TableFieldsList, LaneTableQuery, AddedDate) Select ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus,TableFieldsList, LaneTableQuery, now() from dtsltableslist where TableValue = " + TableValue.ToString() + " and LaneNo = " + LaneID.ToString() + "; ", objServerDB);
+                                DBLogic.ExecuteIUQuery("UPDATE DTSLTablesList SET TFDStatus = 0 WHERE LaneNo = " + LaneID.ToString() + " AND TableValue = " + TableValue.ToString(), objServerDB);
                             }
 
 
@@ -105,13 +105,11 @@ namespace RalleLor.DataSynchronization
                                     // rows. An empty server result therefore leaves the old local
                                     // data in place and TFDStatus set, so the table is tried again
                                     // on the next run.
-                                    int Rt = DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", objLocalDb);
+                                    DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", objLocalDb);
 
-                                    Task<bool> t1 = MySqlHelper.BulkDataInsert(LaneDt, objLocalDb, TableName);
                                     // The bulk insert is awaited synchronously. A failed insert
                                     // leaves the table pending, so it is tried again next run.
-                                    t1.Wait();
-                                    bool val = t1.Result;
+                                    bool val = MySqlHelper.BulkDataInsert(LaneDt, objLocalDb, TableName).Result;
 
 
                                     LaneDt.Clear();
@@ -121,8 +119,8 @@ namespace RalleLor.DataSynchronization
                                     // as done. ISFirsttime is always true here.
                                     if (val && !TableType.Trim().ToUpper().Equals("O") && ISFirsttime)
                                     {
-                                        int Rt1 = DBLogic.ExecuteIUQuery("insert into dtsltableslist_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus, TableFieldsList, LaneTableQuery, AddedDate) Select ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus,TableFieldsList, LaneTableQuery, now() from dtsltableslist where TableValue = " + TableValue.ToString() + " and LaneNo = " + LaneID.ToString() + "; ", objServerDB);
-                                        int Rt2 = DBLogic.ExecuteIUQuery("UPDATE DTSLTablesList SET TFDStatus = 0 WHERE LaneNo = " + LaneID.ToString() + " AND TableValue = " + TableValue.ToString(), objServerDB);
+                                        DBLogic.ExecuteIUQuery("insert into dtsltableslist_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus, TableFieldsList, LaneTableQuery, AddedDate) Select ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo, TFDStatus,TableFieldsList, LaneTableQuery, now() from dtsltableslist where TableValue = " + TableValue.ToString() + " and LaneNo = " + LaneID.ToString() + "; ", objServerDB);
+                                        DBLogic.ExecuteIUQuery("UPDATE DTSLTablesList SET TFDStatus = 0 WHERE LaneNo = " + LaneID.ToString() + " AND TableValue = " + TableValue.ToString(), objServerDB);
                                         ConfigHelper.WriteLog("(UpdateMasterData() LaneID=" + LaneID.ToString() + ", TableName=" + TableName + ") = Data Synch Successfully", true, 0);
 
                                         if (TableValue.Equals((int)ConstantValue.OperationTable.laneconfigration))
@@ -130,7 +128,7 @@ namespace RalleLor.DataSynchronization
                                             // Sets the shift-creation flag to 1 for this lane and
                                             // to 0 for every other lane row in the local
                                             // configuration.
-                                            int Rt3 = DBLogic.ExecuteIUQuery("UPDATE mlaneconfiguration SET "+ConstantValue.LaneConfiguration.ShiftCreationNo+" = 1 WHERE TollLaneID = " + LaneID.ToString() + "; UPDATE mlaneconfiguration SET "+ConstantValue.LaneConfiguration.ShiftCreationNo+" = 0 WHERE TollLaneID != " + LaneID.ToString() + ";", objLocalDb);
+                                            DBLogic.ExecuteIUQuery("UPDATE mlaneconfiguration SET "+ConstantValue.LaneConfiguration.ShiftCreationNo+" = 1 WHERE TollLaneID = " + LaneID.ToString() + "; UPDATE mlaneconfiguration SET "+ConstantValue.LaneConfiguration.ShiftCreationNo+" = 0 WHERE TollLaneID != " + LaneID.ToString() + ";", objLocalDb);
                                         }
 
                                     }
@@ -198,10 +196,10 @@ namespace RalleLor.DataSynchronization
                         {
                             // The local table is truncated only when the server returned rows, so
                             // an empty source keeps the existing local data.
-                            int Rt1 = DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", Local);
+                            DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", Local);
                             for (int RowIndex = 0; RowIndex < Dt.Rows.Count; RowIndex++)
                             {
-                                DataSynchronization.Model.Plaza objMaster = new DataSynchronization.Model.Plaza();
+                                Plaza objMaster = new Plaza();
                                 objMaster.PlazaID = Convert.ToInt32(Dt.Rows[RowIndex]["PlazaID"]);
                                 objMaster.ProjectID = Convert.ToInt32(Dt.Rows[RowIndex]["ProjectID"]);
                                 objMaster.PlazaCode = Convert.ToString(Dt.Rows[RowIndex]["PlazaCode"]);
@@ -247,7 +245,7 @@ namespace RalleLor.DataSynchronization
                                 objMaster.ModifyBy = Convert.ToInt32(Dt.Rows[RowIndex]["ModifyBy"]);
                                 objMaster.ModifyDate = Dt.Rows[RowIndex]["ModifyDate"] as DateTime?;
 
-                                int Rt2 = DBLogic.ExecuteProcedure_Plaza(objMaster, "USP_Insert_Plaza_Data", Local, 0);
+                                DBLogic.ExecuteProcedure_Plaza(objMaster, "USP_Insert_Plaza_Data", Local, 0);
                             }
 
                         }
@@ -255,38 +253,38 @@ namespace RalleLor.DataSynchronization
                         break;
                     case (int)ConstantValue.MasterDataID.SubClass: //SubClass Creation
                         {
-                            DataTable Dt5 = DBLogic.GetDataTableByQuery("Select * from mclassessub", Server);
-                            if (Dt5 != null && Dt5.Rows.Count > 0)
+                            DataTable SubClassDt = DBLogic.GetDataTableByQuery("Select * from mclassessub", Server);
+                            if (SubClassDt != null && SubClassDt.Rows.Count > 0)
                             {
-                                int Rt1 = DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", Local);
-                                for (int RowIndex = 0; RowIndex < Dt5.Rows.Count; RowIndex++)
+                                DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", Local);
+                                for (int RowIndex = 0; RowIndex < SubClassDt.Rows.Count; RowIndex++)
                                 {
-                                    DataSynchronization.Model.MClassSub objMaster = new MClassSub();
-                                    objMaster.SubClassID = Convert.ToInt32(Dt5.Rows[RowIndex]["SubClassID"]);
-                                    objMaster.ClassID = Convert.ToInt32(Dt5.Rows[RowIndex]["ClassID"]);
-                                    objMaster.Description = Convert.ToString(Dt5.Rows[RowIndex]["Description"]);
-                                    objMaster.ShortDescription = Convert.ToString(Dt5.Rows[RowIndex]["ShortDescription"]);
-                                    objMaster.MaxWeight = Convert.ToInt32(Dt5.Rows[RowIndex]["MaxWeight"]);
+                                    MClassSub objMaster = new MClassSub();
+                                    objMaster.SubClassID = Convert.ToInt32(SubClassDt.Rows[RowIndex]["SubClassID"]);
+                                    objMaster.ClassID = Convert.ToInt32(SubClassDt.Rows[RowIndex]["ClassID"]);
+                                    objMaster.Description = Convert.ToString(SubClassDt.Rows[RowIndex]["Description"]);
+                                    objMaster.ShortDescription = Convert.ToString(SubClassDt.Rows[RowIndex]["ShortDescription"]);
+                                    objMaster.MaxWeight = Convert.ToInt32(SubClassDt.Rows[RowIndex]["MaxWeight"]);
                                     // A sub-class without an image keeps it null.
-                                    objMaster.ImageName = Dt5.Rows[RowIndex]["ImageName"] as byte[];
-                                    objMaster.IsOverloaded = Convert.ToInt32(Dt5.Rows[RowIndex]["IsOverloaded"]);
-                                    objMaster.VehicleHeight = Convert.ToDecimal(Dt5.Rows[RowIndex]["VehicleHeight"]);
-                                    objMaster.VehicleAxle = Convert.ToInt32(Dt5.Rows[RowIndex]["VehicleAxle"]);
-                                    objMaster.SubClassOrder = Convert.ToInt32(Dt5.Rows[RowIndex]["SubClassOrder"]);
-                                    objMaster.Active = Convert.ToInt32(Dt5.Rows[RowIndex]["Active"]);
-                                    objMaster.AddedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["AddedBy"]);
-                                    objMaster.AddedDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["AddedDate"]);
-                                    objMaster.isApproved = Convert.ToInt32(Dt5.Rows[RowIndex]["isApproved"]);
-                                    objMaster.ApprovedDate = Dt5.Rows[RowIndex]["ApprovedDate"] as DateTime?;
-                                    objMaster.ApprovedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ApprovedBy"]);
-                                    objMaster.ModifyBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ModifyBy"]);
-                                    objMaster.ModifyDate = Dt5.Rows[RowIndex]["ModifyDate"] as DateTime?;
-                                    objMaster.ShortcutKey = Convert.ToString(Dt5.Rows[RowIndex]["ShortcutKey"]);
-                                    objMaster.IsExempted = Convert.ToInt32(Dt5.Rows[RowIndex]["IsExempted"]);
-                                    objMaster.NextOverloadClassID = Convert.ToInt32(Dt5.Rows[RowIndex]["NextOverloadClassID"]);
-                                    objMaster.IsfareRequired = Convert.ToInt32(Dt5.Rows[RowIndex]["IsfareRequired"]);
+                                    objMaster.ImageName = SubClassDt.Rows[RowIndex]["ImageName"] as byte[];
+                                    objMaster.IsOverloaded = Convert.ToInt32(SubClassDt.Rows[RowIndex]["IsOverloaded"]);
+                                    objMaster.VehicleHeight = Convert.ToDecimal(SubClassDt.Rows[RowIndex]["VehicleHeight"]);
+                                    objMaster.VehicleAxle = Convert.ToInt32(SubClassDt.Rows[RowIndex]["VehicleAxle"]);
+                                    objMaster.SubClassOrder = Convert.ToInt32(SubClassDt.Rows[RowIndex]["SubClassOrder"]);
+                                    objMaster.Active = Convert.ToInt32(SubClassDt.Rows[RowIndex]["Active"]);
+                                    objMaster.AddedBy = Convert.ToInt32(SubClassDt.Rows[RowIndex]["AddedBy"]);
+                                    objMaster.AddedDate = Convert.ToDateTime(SubClassDt.Rows[RowIndex]["AddedDate"]);
+                                    objMaster.isApproved = Convert.ToInt32(SubClassDt.Rows[RowIndex]["isApproved"]);
+                                    objMaster.ApprovedDate = SubClassDt.Rows[RowIndex]["ApprovedDate"] as DateTime?;
+                                    objMaster.ApprovedBy = Convert.ToInt32(SubClassDt.Rows[RowIndex]["ApprovedBy"]);
+                                    objMaster.ModifyBy = Convert.ToInt32(SubClassDt.Rows[RowIndex]["ModifyBy"]);
+                                    objMaster.ModifyDate = SubClassDt.Rows[RowIndex]["ModifyDate"] as DateTime?;
+                                    objMaster.ShortcutKey = Convert.ToString(SubClassDt.Rows[RowIndex]["ShortcutKey"]);
+                                    objMaster.IsExempted = Convert.ToInt32(SubClassDt.Rows[RowIndex]["IsExempted"]);
+                                    objMaster.NextOverloadClassID = Convert.ToInt32(SubClassDt.Rows[RowIndex]["NextOverloadClassID"]);
+                                    objMaster.IsfareRequired = Convert.ToInt32(SubClassDt.Rows[RowIndex]["IsfareRequired"]);
 
-                                    int Rt3 = DBLogic.ExecuteProcedure_SubClass(objMaster, "USP_Insert_SubClass_Data", Local, 0);
+                                    DBLogic.ExecuteProcedure_SubClass(objMaster, "USP_Insert_SubClass_Data", Local, 0);
                                 }
 
                             }
@@ -295,28 +293,28 @@ namespace RalleLor.DataSynchronization
                         }
                     case (int)ConstantValue.MasterDataID.Shift:
                         {
-                            DataTable Dt5 = DBLogic.GetDataTableByQuery("Select * from moperationshift", Server);
-                            if (Dt5 != null && Dt5.Rows.Count > 0)
+                            DataTable ShiftDt = DBLogic.GetDataTableByQuery("Select * from moperationshift", Server);
+                            if (ShiftDt != null && ShiftDt.Rows.Count > 0)
                             {
-                                int Rt1 = DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", Local);
-                                for (int RowIndex = 0; RowIndex < Dt5.Rows.Count; RowIndex++)
+                                DBLogic.ExecuteIUQuery("TRUNCATE TABLE " + TableName + ";", Local);
+                                for (int RowIndex = 0; RowIndex < ShiftDt.Rows.Count; RowIndex++)
                                 {
-                                    DataSynchronization.Model.MOperationShift objShift = new MOperationShift();
-                                    objShift.ShiftID = Convert.ToInt32(Dt5.Rows[RowIndex]["ShiftID"]);
-                                    objShift.ShiftsType = Convert.ToString(Dt5.Rows[RowIndex]["ShiftsType"]);
-                                    objShift.ShiftsStartTime = Convert.ToString(Dt5.Rows[RowIndex]["ShiftsStartTime"]);
-                                    objShift.ShiftsEndTime = Convert.ToString(Dt5.Rows[RowIndex]["ShiftsEndTime"]);
-                                    objShift.ShiftsDescription = Convert.ToString(Dt5.Rows[RowIndex]["ShiftsDescription"]);
-                                    objShift.Active = Convert.ToInt32(Dt5.Rows[RowIndex]["Active"]);
-                                    objShift.AddedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["AddedBy"]);
-                                    objShift.AddedDate = Convert.ToDateTime(Dt5.Rows[RowIndex]["AddedDate"]);
-                                    objShift.isApproved = Convert.ToInt32(Dt5.Rows[RowIndex]["isApproved"]);
-                                    objShift.ApprovedDate = Dt5.Rows[RowIndex]["ApprovedDate"] as DateTime?;
-                                    objShift.ApprovedBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ApprovedBy"]);
-                                    objShift.ModifyBy = Convert.ToInt32(Dt5.Rows[RowIndex]["ModifyBy"]);
-                                    objShift.ModifyDate = Dt5.Rows[RowIndex]["ModifyDate"] as DateTime?;
+                                    MOperationShift objShift = new MOperationShift();
+                                    objShift.ShiftID = Convert.ToInt32(ShiftDt.Rows[RowIndex]["ShiftID"]);
+                                    objShift.ShiftsType = Convert.ToString(ShiftDt.Rows[RowIndex]["ShiftsType"]);
+                                    objShift.ShiftsStartTime = Convert.ToString(ShiftDt.Rows[RowIndex]["ShiftsStartTime"]);
+                                    objShift.ShiftsEndTime = Convert.ToString(ShiftDt.Rows[RowIndex]["ShiftsEndTime"]);
+                                    objShift.ShiftsDescription = Convert.ToString(ShiftDt.Rows[RowIndex]["ShiftsDescription"]);
+                                    objShift.Active = Convert.ToInt32(ShiftDt.Rows[RowIndex]["Active"]);
+                                    objShift.AddedBy = Convert.ToInt32(ShiftDt.Rows[RowIndex]["AddedBy"]);
+                                    objShift.AddedDate = Convert.ToDateTime(ShiftDt.Rows[RowIndex]["AddedDate"]);
+                                    objShift.isApproved = Convert.ToInt32(ShiftDt.Rows[RowIndex]["isApproved"]);
+                                    objShift.ApprovedDate = ShiftDt.Rows[RowIndex]["ApprovedDate"] as DateTime?;
+                                    objShift.ApprovedBy = Convert.ToInt32(ShiftDt.Rows[RowIndex]["ApprovedBy"]);
+                                    objShift.ModifyBy = Convert.ToInt32(ShiftDt.Rows[RowIndex]["ModifyBy"]);
+                                    objShift.ModifyDate = ShiftDt.Rows[RowIndex]["ModifyDate"] as DateTime?;
 
-                                    int Rt3 = DBLogic.ExecuteProcedure_Shift(objShift, "USP_Insert_Shift_Data", Local, 0);
+                                    DBLogic.ExecuteProcedure_Shift(objShift, "USP_Insert_Shift_Data", Local, 0);
                                 }
 
                             }
@@ -384,19 +382,16 @@ namespace RalleLor.DataSynchronization
                     {
                         DataRow row = versiontable.Rows[0];
                         string ver = row["Version"].ToString();
-                        string VersionNoUSV = ver;
-                        int VersionCodeLength = VersionNoUSV.Length;
-                        // V1Length is the length of the letter prefix, and V2Length the number of
-                        // digits after it.
-                        int V1Length = VersionNoUSV.TrimEnd("0123456789".ToCharArray()).Length;
-                        int V2Length = VersionCodeLength - V1Length;
+                        int VersionCodeLength = ver.Length;
+                        int PrefixLength = ver.TrimEnd("0123456789".ToCharArray()).Length;
+                        int NumberLength = VersionCodeLength - PrefixLength;
 
                         // The new version increments the number after the prefix and keeps its
                         // width, so "MPL004" gives "MPL005" and "MPL009" gives "MPL010".
-                        int VersionNoInt = Convert.ToInt32(VersionNoUSV.Substring(V1Length, V2Length)) + 1;
+                        int VersionNoInt = Convert.ToInt32(ver.Substring(PrefixLength, NumberLength)) + 1;
 
 
-                        VersionNo = ver.Substring(0, V1Length) + VersionNoInt.ToString().PadLeft(V2Length, '0');
+                        VersionNo = ver.Substring(0, PrefixLength) + VersionNoInt.ToString().PadLeft(NumberLength, '0');
                     }
 
                     // A TableValue that no case matches leaves TableId at its last value, 0 on the
@@ -594,7 +589,7 @@ namespace RalleLor.DataSynchronization
                         // AddedDate is written with only four fractional digits, while the lookup
                         // above matches on six. Text and numeric values are built into the SQL
                         // directly, and only the string fields pass through EscapeSql.
-                        int rctemp = DBLogic.ExecuteIUQuery("INSERT INTO mtable_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo,TableID, TableRecordList, Version, AddedDate, DateTime) VALUES (" + ProjectId.ToString() + ", " + PlazaId.ToString() + ", " + DtslId.ToString() + ", " + TableValue.ToString() + ", '" + EscapeSql(TableName) + "','" + EscapeSql(TableDesc) + "', '" + EscapeSql(TableType) + "', " + LaneID.ToString() + ", " + TableId.ToString() + ", '" + EscapeSql(jdata) + "', '" + EscapeSql(VersionNo) + "', '" + dtmdate.ToString("yyyy-MM-dd HH:mm:ss.ffff") + "','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffff") + "'); ", ServerDb);
+                        DBLogic.ExecuteIUQuery("INSERT INTO mtable_history(ProjectID, PlazaID, DTSLID, TableValue, TablesName, Description, TableType, LaneNo,TableID, TableRecordList, Version, AddedDate, DateTime) VALUES (" + ProjectId.ToString() + ", " + PlazaId.ToString() + ", " + DtslId.ToString() + ", " + TableValue.ToString() + ", '" + EscapeSql(TableName) + "','" + EscapeSql(TableDesc) + "', '" + EscapeSql(TableType) + "', " + LaneID.ToString() + ", " + TableId.ToString() + ", '" + EscapeSql(jdata) + "', '" + EscapeSql(VersionNo) + "', '" + dtmdate.ToString("yyyy-MM-dd HH:mm:ss.ffff") + "','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffff") + "'); ", ServerDb);
                     }
                 }
 
@@ -602,7 +597,6 @@ namespace RalleLor.DataSynchronization
             catch (Exception e)
             {
                 ConfigHelper.WriteLog("(ManageHistory() LaneID=" + LaneID.ToString() + ",TableValue=" + TableValue.ToString() + ") = " + e.Message, false, 0);
-                Rt = -1;
             }
             return Rt;
         }
@@ -628,8 +622,7 @@ namespace RalleLor.DataSynchronization
             provider.DateTimeFormat.LongTimePattern = "HH:mm:ss";
             Thread.CurrentThread.CurrentCulture = provider;
             Thread.CurrentThread.CurrentUICulture = provider;
-            DateTime dtcurrenttime = Convert.ToDateTime(dt);
-            return dtcurrenttime;
+            return dt;
         }
 
     }
