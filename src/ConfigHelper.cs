@@ -68,11 +68,9 @@ namespace RalleLor.DataSynchronization
                 // One file per hour of the day using the 24-hour value without padding, so 9 AM
                 // writes "9.txt" and 9 PM writes "21.txt".
                 string logfile = directory + Config.Seperator + DateTime.Now.Hour.ToString() + ".txt";
-                FileStream logfileInfo = null;
                 if (!File.Exists(logfile))
                 {
-                    using (logfileInfo = File.Create(logfile)) { }
-                    logfileInfo.Close();
+                    using (File.Create(logfile)) { }
                 }
 
                 // ReadWrite sharing lets another process read or tail the file while this append
@@ -126,12 +124,10 @@ namespace RalleLor.DataSynchronization
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Handle the exception in case the directory doesn't exist 
                 // and couldn't be created 
-                string erAns = ex.Message;
-                string tes = erAns;
             }
         }
 
