@@ -13,22 +13,22 @@ namespace RalleLor.DataSynchronization
     /// </summary>
     public class DBLogic
     {
-        #region Piechart
+        #region Queries and procedures
         /// <summary>
         /// Each operation kind has its own lock, so the same kind of call runs one at a time, while
         /// different kinds can still run in parallel with each other.
         /// </summary>
-        private static object thisLock = new Object();
-        private static object thisLock1 = new Object();
-        private static object thisLock2 = new Object();
-        private static object thisLock3 = new Object();
+        private static object queryLock = new Object();
+        private static object procedureQueryLock = new Object();
+        private static object procedureLock = new Object();
+        private static object iuQueryLock = new Object();
 
         public static DataTable GetDataTableByQuery(string query, String ConnectionString)
         {
             // An unsupported engine type returns this empty table rather than throwing, so callers
             // see zero rows.
             DataTable dtresult = new DataTable();
-            lock (thisLock)
+            lock (queryLock)
             {
                 switch (Config.ServerDbType)
                 {
@@ -51,7 +51,7 @@ namespace RalleLor.DataSynchronization
         public static DataSet GetDataTableByProcedure(Dictionary<string, string> prams, string ProcedureName,int type=0)
         {
             DataSet dtresult = new DataSet();
-            lock (thisLock1)
+            lock (procedureQueryLock)
             {
                 switch (Config.ServerDbType)
                 {
@@ -71,7 +71,7 @@ namespace RalleLor.DataSynchronization
             // Starts at -1, so a caller can tell "no supported engine" apart from a call that
             // affected zero rows.
             int result = -1;
-            lock (thisLock2)
+            lock (procedureLock)
             {
                 switch (Config.ServerDbType)
                 {
@@ -94,7 +94,7 @@ namespace RalleLor.DataSynchronization
         public static int ExecuteIUQuery(string Query, string ConnectionString)
         {
             int result = 0;
-            lock (thisLock3)
+            lock (iuQueryLock)
             {
                 switch (Config.ServerDbType)
                 {
@@ -110,14 +110,14 @@ namespace RalleLor.DataSynchronization
             return result;
         }
 
-        #endregion  // Piechart end
+        #endregion  // Queries and procedures
         #region Sql Query execution
-        private static object thisLock4 = new Object();
+        private static object plazaLock = new Object();
 
         public static int ExecuteProcedure_Plaza(Model.Plaza plazas, string ProcedureName, string ConnectionString,int type=0)
         {
             int result = 0;
-            lock (thisLock4)
+            lock (plazaLock)
             {
                 switch (Config.ServerDbType)
                 {
@@ -135,12 +135,12 @@ namespace RalleLor.DataSynchronization
         #endregion  // Sql Query execution
 
         #region Sql Query execution
-        private static object thisLock5 = new Object();
+        private static object subClassLock = new Object();
 
         public static int ExecuteProcedure_SubClass(Model.MClassSub classSub, string ProcedureName, string ConnectionString,int type=0)
         {
             int result = 0;
-            lock (thisLock5)
+            lock (subClassLock)
             {
                 switch (Config.ServerDbType)
                 {
@@ -158,12 +158,12 @@ namespace RalleLor.DataSynchronization
         #endregion  // Sql Query execution
 
         #region Shift I U
-        private static object thisLock6 = new Object();
+        private static object shiftLock = new Object();
 
         public static int ExecuteProcedure_Shift(Model.MOperationShift shift, string ProcedureName, string ConnectionString,int type=0)
         {
             int result = 0;
-            lock (thisLock6)
+            lock (shiftLock)
             {
                 switch (Config.ServerDbType)
                 {
